@@ -1,0 +1,11 @@
+using System.ServiceModel;
+
+namespace EjectServiceLibrary
+{
+    [ServiceContract]
+    public interface IEjectDeviceService
+    {
+        [OperationContract]
+        void EjectDevice(string instanceID);
+    }
+}
