@@ -37,7 +37,7 @@ namespace EjectService
                     {
                         throw;
                     }
-                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(EJECT_RETRY_TIMEOUT_SECONDS));
+                    Thread.Sleep(TimeSpan.FromSeconds(EJECT_RETRY_TIMEOUT_SECONDS));
                 }
             }
         }
@@ -53,7 +53,7 @@ namespace EjectService
             }
         }
 
-        private static  void DismountAndEjectMedia(global::Storage.Volume volume)
+        private static void DismountAndEjectMedia(Volume volume)
         {
             try
             {
@@ -62,7 +62,7 @@ namespace EjectService
                     volumeLock.Dismount();
                 }
             }
-            catch (System.UnauthorizedAccessException) { throw; }
+            catch (UnauthorizedAccessException) { throw; }
             catch { /* VOLUME_IN_USE exceptions are acceptable as it means the volume is dismounted. */ }
         }
     }
